@@ -202,9 +202,9 @@ namespace GnuPG.NET
 		{			
 			try
 			{
-				StreamReader configFile = File.OpenText("gpg.conf");
+				StreamReader configFile = File.OpenText("gpgfe.conf");
 				GPGDir.Text = configFile.ReadLine();
-				GPGExe.Text = configFile.ReadLine();
+				GPGExe.Text = GPGDir.Text + configFile.ReadLine();
 				configFile.Close();
 			}
 			catch (System.IO.FileNotFoundException)
