@@ -73,18 +73,25 @@ namespace GnuPG.NET.Tests
 			return main;
 		}
 
-		/// <summary>Runs the action, closing each modal dialog it shows; returns how many it showed.</summary>
-		private static int Dismissing(Action action)
+		/// <summary>
+		/// Runs the action, ending each modal dialog it shows with the dialog's accept button where it
+		/// has one and by closing it where that does not end it; returns the dialogs in order shown.
+		/// </summary>
+		private static List<Form> Dismissing(Action action)
 		{
-			int shown = 0;
+			List<Form> shown = new List<Form>();
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
 			timer.Tick += delegate
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
 				{
-					shown++;
-					form.Close();
+					if (shown.Contains(form) || form.AcceptButton == null)
+						form.Close();
+					else
+						form.AcceptButton.PerformClick();
+					if (!shown.Contains(form))
+						shown.Add(form);
 				}
 			};
 			timer.Start();
@@ -174,13 +181,13 @@ namespace GnuPG.NET.Tests
 			setConfig config = Open<setConfig>();
 			Get<TextBox>(config, "GPGExe").Text = "C:\\usr\\bin\\gpg";
 			Assert.Equal("C:\\usr\\bin\\", Get<TextBox>(config, "GPGDir").Text);
-			Assert.Equal(1, Dismissing(() => Call(config, "saveButton_Click")));
+			Assert.Single(Dismissing(() => Call(config, "saveButton_Click")));
 			Assert.Equal(new[] { "C:\\usr\\bin\\", "gpg" }, File.ReadAllLines("gpgfe.conf"));
 			Assert.True(Get<Button>(config, "closeButton").Visible);
 
 			// No backslash: "Bad file path", then the directory is kept and the name written empty.
 			Get<TextBox>(config, "GPGExe").Text = "gpg";
-			Assert.Equal(2, Dismissing(() => Call(config, "saveButton_Click")));
+			Assert.Equal(2, Dismissing(() => Call(config, "saveButton_Click")).Count);
 			Assert.Equal(new[] { "C:\\usr\\bin\\", "" }, File.ReadAllLines("gpgfe.conf"));
 		}
 
@@ -193,7 +200,7 @@ namespace GnuPG.NET.Tests
 			Assert.Equal("C:\\usr\\bin\\gpg", Get<TextBox>(config, "GPGExe").Text);
 			Assert.Equal("C:\\usr\\bin\\", Get<TextBox>(config, "GPGDir").Text);
 			Assert.True(Get<Button>(config, "closeButton").Visible);
-			Assert.Equal(1, Dismissing(() => Call(config, "saveButton_Click")));
+			Assert.Single(Dismissing(() => Call(config, "saveButton_Click")));
 			Assert.Equal(new[] { "C:\\usr\\bin\\", "gpg" }, File.ReadAllLines("gpgfe.conf"));
 		}
 
@@ -293,18 +300,8 @@ namespace GnuPG.NET.Tests
 		public void AboutOkEndsTheDialog()
 		{
 			GnuPG main = new GnuPG();
-			About shown = null;
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			timer.Interval = 100;
-			timer.Tick += delegate
-			{
-				shown = Application.OpenForms.OfType<About>().FirstOrDefault();
-				if (shown != null)
-					Get<Button>(shown, "okButton").PerformClick();
-			};
-			timer.Start();
-			Call(main, "menuAbout_Click");
-			timer.Stop();
+			Form shown = Assert.Single(Dismissing(() => Call(main, "menuAbout_Click")));
+			Assert.IsType<About>(shown);
 			Assert.Equal(DialogResult.OK, shown.DialogResult);
 			Assert.False(main.IsDisposed);
 		}
