@@ -132,8 +132,8 @@ namespace GnuPG.NET.Tests
 
 		private static void NewKey(string home, string uid)
 		{
-			Run("gpg", "--homedir \"" + home + "\" --batch --passphrase '' --quick-gen-key '" + uid +
-				"' future-default default never");
+			Run("gpg", "--homedir \"" + home + "\" --batch --passphrase \"\" --quick-gen-key \"" + uid +
+				"\" future-default default never");
 		}
 
 		/// <summary>A script in place of gpg that writes the arguments it gets, one a line.</summary>
