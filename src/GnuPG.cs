@@ -254,10 +254,12 @@ namespace GnuPG.NET
 		/// <summary>
 		/// Writes listkeys.bat into the tool directory. The batch file lists keys and then pauses
 		/// so the console window stays open. The executable path is quoted so spaces in it survive.
-		/// The configuration must be loaded first.
+		/// Without a loaded configuration nothing is written.
 		/// </summary>
 		private void writeBatFiles()
 		{			
+			if (!configLoaded())
+				return;
 			StreamWriter listKeysFile = File.CreateText(s_GPGDir + "listkeys.bat");
 			listKeysFile.WriteLine("@echo off");
 			listKeysFile.WriteLine("\"" + s_GPGDir + s_GPGExe + "\" --list-keys");
@@ -285,6 +287,16 @@ namespace GnuPG.NET
 				setConfig setConfigForm = new setConfig();
 				setConfigForm.Show();
 			}
+		}
+
+		/// <summary>
+		/// Until a configuration is loaded the tool is unknown: says so and returns false.
+		/// </summary>
+		private bool configLoaded()
+		{
+			if (s_GPGExe == null)
+				MessageBox.Show("No configuration loaded.\nSave one, then select \"Options->Reload Configuration\".");
+			return s_GPGExe != null;
 		}
 
 		private void GnuPG_Load(object sender, System.EventArgs e)
@@ -319,12 +331,16 @@ namespace GnuPG.NET
 
 		private void menuEncrypt_Click(object sender, System.EventArgs e)
 		{			
+			if (!configLoaded())
+				return;
 			Encrypt encryptForm = new Encrypt(s_GPGDir, s_GPGExe);
 			encryptForm.Show();
 		}
 
 		private void menuDecrypt_Click(object sender, System.EventArgs e)
 		{			
+			if (!configLoaded())
+				return;
 			Decrypt decryptForm = new Decrypt(s_GPGDir, s_GPGExe);
 			decryptForm.Show();
 		}
@@ -336,6 +352,8 @@ namespace GnuPG.NET
 
 		private void menuEdit_Click(object sender, System.EventArgs e)
 		{			
+			if (!configLoaded())
+				return;
 			Edit editForm = new Edit(s_GPGDir, s_GPGExe);
 			editForm.Show();
 		}
@@ -348,6 +366,8 @@ namespace GnuPG.NET
 
 		private void menuGenKey_Click(object sender, System.EventArgs e)
 		{			
+			if (!configLoaded())
+				return;
 			// Key generation is interactive, so the tool runs in its own console window.
 			System.Diagnostics.Process.Start(s_GPGDir + s_GPGExe, "--gen-key");
 		}

@@ -95,8 +95,14 @@ namespace GnuPG.NET.Tests
 				}
 			};
 			timer.Start();
-			action();
-			timer.Stop();
+			try
+			{
+				action();
+			}
+			finally
+			{
+				timer.Stop();
+			}
 			return shown;
 		}
 
@@ -244,6 +250,8 @@ namespace GnuPG.NET.Tests
 		[Fact]
 		public void GenerateKeyStartsTheToolWithGenKey()
 		{
+			// Without a configuration it says so and starts nothing.
+			Assert.Single(Dismissing(() => Call(Start(null, null), "menuGenKey_Click")));
 			GnuPG main = StartFakeGpg();
 			Assert.Equal(new[] { "--gen-key" }, FakeGpgArgs(() => Call(main, "menuGenKey_Click")));
 		}
