@@ -238,15 +238,15 @@ namespace GnuPG.NET
 		private void InFileButton_Click(object sender, System.EventArgs e)
 		{			
 			OpenFileDialog fileDlg = new OpenFileDialog();
-			fileDlg.ShowDialog();
-			infileBox.Text = fileDlg.FileName;
+			if (fileDlg.ShowDialog() == DialogResult.OK)
+				infileBox.Text = fileDlg.FileName;
 		}
 
 		private void button3_Click(object sender, System.EventArgs e)
 		{
-			OpenFileDialog fileDlg = new OpenFileDialog();
-			fileDlg.ShowDialog();
-			outfileBox.Text = fileDlg.FileName;
+			SaveFileDialog fileDlg = new SaveFileDialog();
+			if (fileDlg.ShowDialog() == DialogResult.OK)
+				outfileBox.Text = fileDlg.FileName;
 		}
 
 		/// <summary>

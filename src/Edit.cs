@@ -164,8 +164,8 @@ namespace GnuPG.NET
 		private void BrowseButton_Click(object sender, System.EventArgs e)
 		{			
 			OpenFileDialog fileDlg = new OpenFileDialog();
-			fileDlg.ShowDialog();
-			keyFileBox.Text = fileDlg.FileName;
+			if (fileDlg.ShowDialog() == DialogResult.OK)
+				keyFileBox.Text = fileDlg.FileName;
 		}
 
 		private void EditButton_Click(object sender, System.EventArgs e)

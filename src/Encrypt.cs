@@ -219,8 +219,8 @@ namespace GnuPG.NET
 		private void BrowseButton_Click(object sender, System.EventArgs e)
 		{			
 			OpenFileDialog fileDlg = new OpenFileDialog();
-			fileDlg.ShowDialog();
-			inFileBox.Text = fileDlg.FileName;
+			if (fileDlg.ShowDialog() == DialogResult.OK)
+				inFileBox.Text = fileDlg.FileName;
 		}
 
 		private void ListButton_Click(object sender, System.EventArgs e)

@@ -219,8 +219,8 @@ namespace GnuPG.NET
 			OpenFileDialog fileDlg = new OpenFileDialog();			
 			fileDlg.Filter = "gpg.exe (gpg.exe)|gpg.exe|All files (*.*)|*.*";
 			fileDlg.Title = "Locate gpg.exe";			
-			fileDlg.ShowDialog();			
-			GPGExe.Text = fileDlg.FileName;
+			if (fileDlg.ShowDialog() == DialogResult.OK)
+				GPGExe.Text = fileDlg.FileName;
 		}
 
 		/// <summary>

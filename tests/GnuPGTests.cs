@@ -208,6 +208,10 @@ namespace GnuPG.NET.Tests
 			Assert.True(Get<Button>(config, "closeButton").Visible);
 			Assert.Single(Dismissing(() => Call(config, "saveButton_Click")));
 			Assert.Equal(new[] { "C:\\usr\\bin\\", "gpg" }, File.ReadAllLines("gpgfe.conf"));
+
+			// Browse, then Cancel, keeps the path.
+			Assert.Single(Dismissing(() => Call(config, "browseButton_Click")));
+			Assert.Equal("C:\\usr\\bin\\gpg", Get<TextBox>(config, "GPGExe").Text);
 		}
 
 		[Fact]
