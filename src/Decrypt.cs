@@ -13,7 +13,7 @@ namespace GnuPG.NET
 		private System.Windows.Forms.Button InFileButton;
 		private System.Windows.Forms.Button cancelButton;
 		private System.Windows.Forms.TextBox infileBox;
-		private System.Windows.Forms.Button button3;
+		private System.Windows.Forms.Button OutFileButton;
 		private System.Windows.Forms.CheckBox verifyBox;
 		private System.Windows.Forms.TextBox outfileBox;
 		private System.Windows.Forms.Button decryptButton;
@@ -74,7 +74,7 @@ namespace GnuPG.NET
 			this.infileBox = new System.Windows.Forms.TextBox();
 			this.InFileButton = new System.Windows.Forms.Button();
 			this.outfileBox = new System.Windows.Forms.TextBox();
-			this.button3 = new System.Windows.Forms.Button();
+			this.OutFileButton = new System.Windows.Forms.Button();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
 			this.cancelButton = new System.Windows.Forms.Button();
@@ -110,14 +110,14 @@ namespace GnuPG.NET
 			this.outfileBox.TabIndex = 2;
 			this.outfileBox.Text = "";
 			// 
-			// button3
+			// OutFileButton
 			// 
-			this.button3.Location = new System.Drawing.Point(328, 48);
-			this.button3.Name = "button3";
-			this.button3.Size = new System.Drawing.Size(80, 24);
-			this.button3.TabIndex = 3;
-			this.button3.Text = "Browse...";
-			this.button3.Click += new System.EventHandler(this.button3_Click);
+			this.OutFileButton.Location = new System.Drawing.Point(328, 48);
+			this.OutFileButton.Name = "OutFileButton";
+			this.OutFileButton.Size = new System.Drawing.Size(80, 24);
+			this.OutFileButton.TabIndex = 3;
+			this.OutFileButton.Text = "Browse...";
+			this.OutFileButton.Click += new System.EventHandler(this.OutFileButton_Click);
 			// 
 			// label1
 			// 
@@ -169,7 +169,7 @@ namespace GnuPG.NET
 			this.gotoInFileDir.Name = "gotoInFileDir";
 			this.gotoInFileDir.TabIndex = 12;
 			this.gotoInFileDir.Text = "Go to Infile";
-			this.gotoInFileDir.Click += new System.EventHandler(this.gotoNDir_Click);
+			this.gotoInFileDir.Click += new System.EventHandler(this.gotoInFileDir_Click);
 			// 
 			// gotoOutfileDir
 			// 
@@ -200,7 +200,7 @@ namespace GnuPG.NET
 			this.Controls.Add(this.cancelButton);
 			this.Controls.Add(this.label2);
 			this.Controls.Add(this.label1);
-			this.Controls.Add(this.button3);
+			this.Controls.Add(this.OutFileButton);
 			this.Controls.Add(this.outfileBox);
 			this.Controls.Add(this.InFileButton);
 			this.Controls.Add(this.infileBox);
@@ -242,7 +242,7 @@ namespace GnuPG.NET
 				infileBox.Text = fileDlg.FileName;
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void OutFileButton_Click(object sender, System.EventArgs e)
 		{
 			SaveFileDialog fileDlg = new SaveFileDialog();
 			if (fileDlg.ShowDialog() == DialogResult.OK)
@@ -253,7 +253,7 @@ namespace GnuPG.NET
 		/// Opens the input file's folder with its trailing backslash: "C:\a\b.gpg" opens "C:\a\".
 		/// Without a backslash nothing happens.
 		/// </summary>
-		private void gotoNDir_Click(object sender, System.EventArgs e)
+		private void gotoInFileDir_Click(object sender, System.EventArgs e)
 		{			
 			string gotoStr = "";
 			int posBackSlash = infileBox.Text.LastIndexOf("\\");
