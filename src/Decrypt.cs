@@ -37,18 +37,18 @@ namespace GnuPG.NET
 		}
 
 		/// <summary>
-		/// D is the tool directory with a trailing backslash and E is the executable name; they are
-		/// joined directly when launching.
+		/// GPGDir is the tool directory with a trailing backslash and GPGExe is the executable name;
+		/// they are joined directly when launching.
 		/// </summary>
-		public Decrypt(string D, string E)
+		public Decrypt(string GPGDir, string GPGExe)
 		{
 			//
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
 
-			s_GPGDir = D;
-			s_GPGExe = E;
+			s_GPGDir = GPGDir;
+			s_GPGExe = GPGExe;
 		}
 
 		/// <summary>

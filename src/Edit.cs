@@ -25,18 +25,18 @@ namespace GnuPG.NET
 		private System.ComponentModel.Container components = null;
 
 		/// <summary>
-		/// D is the tool directory with a trailing backslash and E is the executable name; they are
-		/// joined directly when launching.
+		/// GPGDir is the tool directory with a trailing backslash and GPGExe is the executable name;
+		/// they are joined directly when launching.
 		/// </summary>
-		public Edit(string D, string E)
+		public Edit(string GPGDir, string GPGExe)
 		{
 			//
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
 
-			s_GPGDir = D;
-			s_GPGExe = E;
+			s_GPGDir = GPGDir;
+			s_GPGExe = GPGExe;
 		}
 
 		/// <summary>

@@ -37,18 +37,18 @@ namespace GnuPG.NET
 		}
 
 		/// <summary>
-		/// D is expected to end with a backslash, because it is joined directly to E and to
-		/// "listkeys.bat" with no separator added.
+		/// GPGDir is expected to end with a backslash, because it is joined directly to GPGExe and
+		/// to "listkeys.bat" with no separator added.
 		/// </summary>
-		public Encrypt(string D, string E)
+		public Encrypt(string GPGDir, string GPGExe)
 		{
 			//
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
 
-			s_GPGDir = D;
-			s_GPGExe = E;
+			s_GPGDir = GPGDir;
+			s_GPGExe = GPGExe;
 		}
 
 		/// <summary>
