@@ -237,21 +237,21 @@ namespace GnuPG.NET
 		/// </summary>
 		private void EncryptButton_Click(object sender, System.EventArgs e)
 		{			
-			string cmlnArgs = "";
+			string cmdlnArgs = "";
 			if (armorCheck.Checked)
-				cmlnArgs += "-a";
+				cmdlnArgs += "-a";
 
 			// Double quotes inside the recipient are backslash-escaped so they do not end the
 			// quoted argument early. An empty box adds no -r at all.
 			if (recipientBox.Text != "")
-				cmlnArgs += " -r \"" + recipientBox.Text.Replace("\"", "\\\"") + "\"";
+				cmdlnArgs += " -r \"" + recipientBox.Text.Replace("\"", "\\\"") + "\"";
 			if (signCheck.Checked == true)
-				cmlnArgs += " -s ";
+				cmdlnArgs += " -s ";
 			if (encryptCheck.Checked == true)
-				cmlnArgs += " -e ";
+				cmdlnArgs += " -e ";
 			
-			cmlnArgs += " \"" + inFileBox.Text + "\"";
-			Process.Start(s_GPGDir + s_GPGExe, cmlnArgs);
+			cmdlnArgs += " \"" + inFileBox.Text + "\"";
+			Process.Start(s_GPGDir + s_GPGExe, cmdlnArgs);
 		}
 
 		/// <summary>
