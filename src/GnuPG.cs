@@ -33,7 +33,7 @@ namespace GnuPG.NET
 		private System.Windows.Forms.Button encryptButton;
 		private System.Windows.Forms.Button decryptButton;
 		private System.Windows.Forms.Button configureButton;
-		private System.Windows.Forms.Button importButton;
+		private System.Windows.Forms.Button editButton;
 		private System.Windows.Forms.MenuItem menuEdit;
 		private System.Windows.Forms.MenuItem menuGenKey;
 		#endregion
@@ -87,7 +87,7 @@ namespace GnuPG.NET
 			this.decryptButton = new System.Windows.Forms.Button();
 			this.configureButton = new System.Windows.Forms.Button();
 			this.exitButton = new System.Windows.Forms.Button();
-			this.importButton = new System.Windows.Forms.Button();
+			this.editButton = new System.Windows.Forms.Button();
 			this.menuGenKey = new System.Windows.Forms.MenuItem();
 			this.SuspendLayout();
 			// 
@@ -209,14 +209,14 @@ namespace GnuPG.NET
 			this.exitButton.Text = "Exit";
 			this.exitButton.Click += new System.EventHandler(this.exitButton_Click);
 			// 
-			// importButton
+			// editButton
 			// 
-			this.importButton.Location = new System.Drawing.Point(296, 8);
-			this.importButton.Name = "importButton";
-			this.importButton.Size = new System.Drawing.Size(88, 48);
-			this.importButton.TabIndex = 4;
-			this.importButton.Text = "Edit Keys";
-			this.importButton.Click += new System.EventHandler(this.menuEdit_Click);
+			this.editButton.Location = new System.Drawing.Point(296, 8);
+			this.editButton.Name = "editButton";
+			this.editButton.Size = new System.Drawing.Size(88, 48);
+			this.editButton.TabIndex = 4;
+			this.editButton.Text = "Edit Keys";
+			this.editButton.Click += new System.EventHandler(this.menuEdit_Click);
 			// 
 			// menuGenKey
 			// 
@@ -228,7 +228,7 @@ namespace GnuPG.NET
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(488, 65);
-			this.Controls.Add(this.importButton);
+			this.Controls.Add(this.editButton);
 			this.Controls.Add(this.exitButton);
 			this.Controls.Add(this.configureButton);
 			this.Controls.Add(this.decryptButton);
